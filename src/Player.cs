@@ -256,11 +256,10 @@ public class Player : MonoBehaviour
 					yTraveled += Mathf.Abs(touchPosition.y - lastTouchPosition.y);
 
 				// The threshold scales with screen width against a 1280-pixel reference, e.g. 50
-				// pixels on a 640-wide screen, but the subtraction below always removes the full
-				// 100, so on narrow screens xTraveled can go negative after a tick.
+				// pixels on a 640-wide screen, and each tick takes off that same amount.
 				if (xTraveled >= xDistanceNeeded * (Screen.width / 1280f))
 				{
-					xTraveled -= xDistanceNeeded;
+					xTraveled -= xDistanceNeeded * (Screen.width / 1280f);
 					if (first)
 						sign = currentSign;
 					else
@@ -804,31 +803,21 @@ public class Player : MonoBehaviour
 		Sprite currentHatHandler = null;
 		if (HasCurrentHat())
 			currentHatHandler = ownedHats[currentHat];
-		// With at most one hat owned, a new roll always adds a hat, but it is picked from the full
-		// list, so it can repeat one already owned. After that a roll has a 50% chance to add an
-		// unowned hat, and returns null when nothing was added.
-		if (ownedHats.Count <= 1)
+		// With at most one hat owned, a new roll always adds an unowned hat if one is left. After
+		// that a roll has a 50% chance to add one, and returns null when nothing was added.
+		int rnd = 0;
+		if (ownedHats.Count > 1 && UnityEngine.Random.value < 0.5f)
+			rnd = 1;
+		if (rnd == 0)
 		{
-			int newIndex = UnityEngine.Random.Range(0, hats.Count);
-			ownedHats.Add(hats[newIndex]);
-			newObtainedHat = hats[newIndex];
-		}
-		else
-		{
-			int rnd = 0;
-			if (UnityEngine.Random.value < 0.5f)
-				rnd = 1;
-			if (rnd == 0)
+			List<Sprite> hatsNotOwned = new List<Sprite>(hats);
+			for (int i = 0; i < ownedHats.Count; ++i)
+				hatsNotOwned.Remove(ownedHats[i]);
+			if (hatsNotOwned.Count > 0)
 			{
-				List<Sprite> hatsNotOwned = new List<Sprite>(hats);
-				for (int i = 0; i < ownedHats.Count; ++i)
-					hatsNotOwned.Remove(ownedHats[i]);
-				if (hatsNotOwned.Count > 0)
-				{
-					Sprite newHat = hatsNotOwned[UnityEngine.Random.Range(0, hatsNotOwned.Count)];
-					ownedHats.Add(newHat);
-					newObtainedHat = newHat;
-				}
+				Sprite newHat = hatsNotOwned[UnityEngine.Random.Range(0, hatsNotOwned.Count)];
+				ownedHats.Add(newHat);
+				newObtainedHat = newHat;
 			}
 		}
 		ownedHats.Sort(CompareListByName);
