@@ -34,6 +34,7 @@ public class Game
     Engine.Clear();
     var athlete = Thing("Athlete", 0f, 0.6f, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Animator));
     athlete.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 1.2f);
+    athlete.GetComponent<Rigidbody2D>().gravityScale = 0.5f;
     var animator = athlete.GetComponent<Animator>();
     animator.AddState("run", 0.6f);
     animator.AddState("vault", 0.4f, "jump");
