@@ -33,13 +33,7 @@ namespace UnityEngine.SocialPlatforms.Impl
   /// <summary>A player on this device: signing in always succeeds.</summary>
   public class LocalUser
   {
-    public bool authenticated;
-
-    public void Authenticate(Action<bool> callback)
-    {
-      authenticated = true;
-      callback(true);
-    }
+    public void Authenticate(Action<bool> callback) => callback(true);
   }
 }
 
