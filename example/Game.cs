@@ -65,7 +65,6 @@ public class Game
 
     var camera = Thing("Main Camera", 2f, 0.6f, typeof(Camera));
     camera.tag = "MainCamera";
-    camera.transform.position = new Vector3(2f, 0.6f, -10f);
     player.cameraMovement = cameraMovement = camera.AddComponent<CameraMovement>();
     cameraMovement.player = athlete.transform;
     cameraMovement.pole = player.pole;
