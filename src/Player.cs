@@ -1,7 +1,5 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
 using UnityEngine.UI;
 using GooglePlayGames.BasicApi;
