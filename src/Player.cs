@@ -139,9 +139,9 @@ public class Player : MonoBehaviour
 		animator = GetComponent<Animator>();
 		collider = GetComponent<BoxCollider2D>();
 		renderer = GetComponent<Renderer>();
-		origPosition = (Vector2)transform.position;
+		origPosition = transform.position;
 		offset = collider.offset;
-		localScale = (Vector2)transform.localScale;
+		localScale = transform.localScale;
 		animator.speed = 1f;
 		Reset();
 		UpdateSliders();
@@ -336,7 +336,7 @@ public class Player : MonoBehaviour
 		if (vaulted && !grounded && selected)
 		{
 			Vector3 worldPoint = Camera.main.ScreenToWorldPoint(touchPosition);
-			float distance = Vector2.Distance((Vector2)worldPoint, (Vector2)transform.position);
+			float distance = Vector2.Distance(worldPoint, transform.position);
 			// Aiming only turns the body once the touch is more than half the body height away,
 			// and only when the touch is behind the athlete; Atan2 plus PI flips the angle to
 			// point forward.
@@ -345,8 +345,7 @@ public class Player : MonoBehaviour
 				if (Mathf.Sign(worldPoint.x - transform.position.x) < 0f)
 				{
 					angle = Mathf.Atan2(worldPoint.y - transform.position.y, worldPoint.x - transform.position.x) + Mathf.PI;
-					float newRotation = angle * Mathf.Rad2Deg - 30f;
-					rigidbody.rotation = newRotation;
+					rigidbody.rotation = angle * Mathf.Rad2Deg - 30f;
 				}
 			}
 			animator.speed = 1f;
