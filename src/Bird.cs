@@ -46,7 +46,7 @@ public class Bird : MonoBehaviour
   void Update () {
     if (target) {
       transform.position = target.transform.position;
-      transform.rotation = target.transform.rotation * Quaternion.AngleAxis(angle, new Vector3(0, 0, 1));
+      transform.rotation = target.transform.rotation * Quaternion.AngleAxis(angle, Vector3.forward);
     }
     else {
       transform.position += movement;
@@ -55,7 +55,7 @@ public class Bird : MonoBehaviour
 
   void OnTriggerEnter2D(Collider2D other) {
     if (other.tag == "Javelin") {
-      GameObject feather = GameObject.Instantiate(featherExplosion, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+      GameObject feather = GameObject.Instantiate(featherExplosion, Vector3.zero, Quaternion.identity) as GameObject;
       feather.transform.SetParent(transform, false);
       Destroy(feather, 1.0f);
 

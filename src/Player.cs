@@ -305,7 +305,7 @@ public class Player : MonoBehaviour
 			if (grounded && vaulted && !jumped && animator.GetCurrentAnimatorStateInfo(0).IsName("jump"))
 			{
 				jumped = true;
-				collider.offset = new Vector2(0f, 0f);
+				collider.offset = Vector2.zero;
 				animator.speed = 1f;
 				// The upward impulse grows with run speed, e.g. 5 units/s of x velocity gives 1 +
 				// 2 = 3, and then horizontal speed drops to 30% while vertical speed rises by 30%.
@@ -429,7 +429,7 @@ public class Player : MonoBehaviour
 				normalizedTime -= 0.5f;
 				normalizedTime *= 2f;
 				Vector3 headDelta2 = headDelta + new Vector3(0f, 0.1f * normalizedTime, 0f);
-				head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, new Vector3(0, 0, 1)) * headDelta2;
+				head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, Vector3.forward) * headDelta2;
 			}
 		}
 		else if (!jumped)
@@ -441,12 +441,12 @@ public class Player : MonoBehaviour
 			if (normalizedTime > 0.5f)
 				normalizedTime2 = 1f - normalizedTime;
 			Vector3 headDelta2 = headDelta - new Vector3(0f, 0.04f * normalizedTime2, 0f);
-			head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, new Vector3(0, 0, 1)) * headDelta2;
+			head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, Vector3.forward) * headDelta2;
 		}
 		else
 		{
 			Vector3 headDelta2 = headDelta + new Vector3(0f, 0.14f, 0f);
-			head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, new Vector3(0, 0, 1)) * headDelta2;
+			head.transform.position = transform.position + Quaternion.AngleAxis(rigidbody.rotation, Vector3.forward) * headDelta2;
 		}
 	}
 
